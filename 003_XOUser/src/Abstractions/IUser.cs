@@ -1,0 +1,12 @@
+using System.Threading.Tasks;
+
+namespace XOUser.Abstractions
+{
+    /// <summary>
+    /// Lets callers send any request through the user's authorized HttpClient.
+    /// </summary>
+    public interface IUser
+    {
+        Task<IResponse> MakeRequest<IResponse>(IRequest<IResponse> request);
+    }
+}
