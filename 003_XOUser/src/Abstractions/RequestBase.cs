@@ -12,7 +12,7 @@ namespace XOUser.Abstractions
     /// </summary>
     public abstract class RequestBase : IRequest<IResponse>
     {
-        public const string BASE_ADDRESS = "https://api.gameservice.example/api/";
+        public static string BASE_ADDRESS = "https://api.gameservice.example/api/";
 
         public readonly string MethodName;
         public readonly HttpMethod Method;
