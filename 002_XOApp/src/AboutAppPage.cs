@@ -1,6 +1,5 @@
 using System.CodeDom.Compiler;
 using Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific;
-using SkiaSharp.Extended.UI.Controls;
 using Page = Microsoft.Maui.Controls.Page;
 using Grid = Microsoft.Maui.Controls.Grid;
 using Color = Microsoft.Maui.Graphics.Color;
@@ -23,7 +22,7 @@ public partial class AboutAppPage : ContentPage
     public AboutAppPage()
     {
         InitializeComponent();
-        AppVersion = Resources.Strings.AppResources.AppVersion + " " + Microsoft.Maui.ApplicationModel.AppInfo.VersionString;
+        AppVersion = XOApp.Resources.Strings.AppResources.AppVersion + " " + Microsoft.Maui.ApplicationModel.AppInfo.VersionString;
         // Must follow the AppVersion assignment: the binding takes its value here, and a later
         // change would not reach the Label.
         BindingContext = this;

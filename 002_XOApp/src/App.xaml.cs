@@ -2,7 +2,6 @@ using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Maui.Core.Platform;
 using XOApp.Connections;
-using XOApp.Pages;
 using XOApp.Utilities;
 
 namespace XOApp;
@@ -13,6 +12,7 @@ public partial class App : Application
     public static GameRouter GameRouter = null;
     public static GameServer GameServer = null;
     public static Action NeedExtraHandleLoginState = null;
+    public static string PhotoAddress = "https://photos.example/api/account/getphoto?filename=";
     private AppMessagingService MessagingService = new AppMessagingService();
     public App()
     {
@@ -189,6 +189,18 @@ public partial class App : Application
         catch { }
     }
 
+    public static async Task PopToRootPage()
+    {
+        try
+        {
+            await MainThread.InvokeOnMainThreadAsync(async () =>
+            {
+                await Application.Current.MainPage.Navigation.PopToRootAsync(true);
+            });
+        }
+        catch { }
+    }
+
     static SemaphoreSlim ss = new SemaphoreSlim(1, 1);
     /// <summary>
     /// this method CANNOT be called if Page we are pushing is a ListOfGamesPopupPage and if game are being resumed
@@ -277,7 +289,7 @@ public partial class App : Application
         }
 
 
-        return "https://photos.example/api/account/getphoto?filename=" + photoUri;
+        return PhotoAddress + photoUri;
     }
 
     public static void SetUserPhotoUri(string photoUri)
@@ -292,6 +304,6 @@ public partial class App : Application
 
     private static string GetDefaultPhotoUri()
     {
-        return "https://photos.example/api/account/getphoto?filename=default.png";
+        return PhotoAddress + "default.png";
     }
 }

@@ -1,5 +1,4 @@
 using Contracts.Enums;
-using CommunityToolkit.Maui.Core.Primitives;
 using XOApp.Utilities;
 using XOApp.ViewModels;
 namespace XOApp;
@@ -86,15 +85,15 @@ public partial class FinishedGameAchievementsPopup : ContentPage
                 StringResultAnimation.IsAnimationEnabled = true;
                 HapticFeedback.Perform(HapticFeedbackType.Click);
 
-                // Only a FirstPlayerWin gets confetti and the store review prompt, so a draw shows
+                // Only a Win gets confetti and the store review prompt, so a draw shows
                 // neither confetti nor rain.
-                if (vm.MatchOutcome == MatchOutcome.FirstPlayerWin)
+                if (vm.MatchOutcome == MatchOutcome.Win)
                 {
                     WinConfettiAnimation.IsVisible = true;
                     WinConfettiAnimation.IsAnimationEnabled = true;
                     HelperMethods.PromptToRate();
                 }
-                else if (vm.MatchOutcome == MatchOutcome.SecondPlayerWin)
+                else if (vm.MatchOutcome == MatchOutcome.Defeat)
                 {
                     DefeatedRainAnimation.IsVisible = true;
                     DefeatedRainAnimation.IsAnimationEnabled = true;
@@ -111,7 +110,7 @@ public partial class FinishedGameAchievementsPopup : ContentPage
         // A zero or negative value is shown as it is, with no added sign.
         if (vm.RatingDifferenceInt > 0)
         {
-            string sign = vm.MatchOutcome == MatchOutcome.FirstPlayerWin ? "+" : "-";
+            string sign = vm.MatchOutcome == MatchOutcome.Win ? "+" : "-";
             if (_isQuick) vm.RatingDifference = $"{sign}{vm.RatingDifferenceInt}";
             else
             {

@@ -1,6 +1,5 @@
 using Contracts;
 using Contracts.Enums;
-using DataTransferObjects.HubRequests;
 using DataTransferObjects.HubResponses;
 using System.Collections.Concurrent;
 using XOApp.Connections;

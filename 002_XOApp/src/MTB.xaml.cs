@@ -1,11 +1,8 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
-using CommunityToolkit.Maui.Core.Extensions;
-using XOApp.Services;
 using XOApp.Utilities;
 using XOApp.ViewModels;
 using XOUser;
-using XOApp.Globalization;
 using XOApp.Resources.Strings;
 namespace XOApp;
 

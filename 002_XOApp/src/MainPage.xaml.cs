@@ -1,5 +1,3 @@
-using CommunityToolkit.Maui.Alerts;
-using DataTransferObjects.HubRequests;
 using XOApp.ViewModels;
 
 namespace XOApp

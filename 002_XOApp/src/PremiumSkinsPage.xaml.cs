@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 
-using CommunityToolkit.Maui.Views;
 using DataTransferObjects.HubResponses;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;

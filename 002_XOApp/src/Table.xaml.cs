@@ -1,20 +1,13 @@
-using CommunityToolkit.Maui.Core.Primitives;
 using Contracts;
-using Contracts.DataTransferObjects.Auth;
 using Contracts.Enums;
 using DataTransferObjects.HubResponses;
-using DataTransferObjects.Responses;
-using LiveChartsCore.SkiaSharpView.Maui;
 using System.Collections.Concurrent;
 using XOApp.Containers;
-using XOApp.CustomClasses;
 using XOApp.Resources.Strings;
 using XOApp.Utilities;
 using XOApp.ViewModels;
 
 namespace XOApp;
-
-using Network;
 
 public partial class Table : ContentPage
 {
@@ -188,10 +181,10 @@ public partial class Table : ContentPage
                 return;
             }
 
-            var vm = new FinishedGameAchievmentViewModel(winnerOrFirstPlayerLabel: ach.WinnerOrFirstPlayerLabel,
-                    loserOrSecondPlayerLabel: ach.LoserOrSecondPlayerLabel, winnerOrFirstPlayerId: ach.WinnerOrFirstPlayerId,
-                    loserOrSecondPlayerId: ach.LoserOrSecondPlayerId, matchOutcome: ach.MatchOutcome, ach.RatingDifference,
-                    gameResultString: ach.GameResultString, gameId: ach.PermanentId, ach.DateCreated, ach.GameType, 
+            var vm = new FinishedGameAchievmentViewModel(winnerOrFirstPlayerName: ach.WinnerOrFirstPlayerLabel,
+                    loserOrSecondPlayerName: ach.LoserOrSecondPlayerLabel, winnerOrFirstPlayerId: ach.WinnerOrFirstPlayerId,
+                    loserOrSecondPlayerId: ach.LoserOrSecondPlayerId, outcome: ach.MatchOutcome, ach.RatingDifference,
+                    stringResult: ach.GameResultString, permatentId: ach.PermanentId, ach.DateCreated, ach.GameType, 
                     opponentPhotoFileName: ach.OpponentPhotoFileName, isAbandoned: ach.IsAbandoned);
 
             var page = new FinishedGameAchievementsPopup(vm, false);

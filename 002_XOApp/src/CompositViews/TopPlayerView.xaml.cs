@@ -19,7 +19,7 @@ namespace XOApp.CompositViews
             // A user id of 0 marks an empty leaderboard place, which shows an alert instead of
             // opening a profile.
             if (Vm.UserId == 0)
-                await App.ShowAlert(Resources.Strings.AppResources.EmptyPlaceTitle, Resources.Strings.AppResources.EmptyPlaceDescription);
+                await App.ShowAlert(XOApp.Resources.Strings.AppResources.EmptyPlaceTitle, XOApp.Resources.Strings.AppResources.EmptyPlaceDescription);
             else
                 await App.TryToPushPage(new Account(Vm.UserId));
         }

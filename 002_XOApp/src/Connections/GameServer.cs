@@ -13,7 +13,8 @@ namespace XOApp.Connections;
 /// </summary>
 public class GameServer
 {
-    private string _hubAddress = "https://game.example/gamehub";
+    public static string HubAddress = "https://game.example/gamehub";
+    private string _hubAddress = HubAddress;
 
     HubConnection _hubConnection;
 

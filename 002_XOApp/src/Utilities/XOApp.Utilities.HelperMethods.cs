@@ -25,6 +25,8 @@ namespace XOApp.Utilities
         public static IAudioPlayer ClickPlayer;
         public static IAudioPlayer SmashPlayer;
         public static IAudioPlayer CoinPlayer;
+        public static string MaintenanceAddress = "https://status.example/Maintenance.txt";
+        public static string LogAddress = "https://api.example/api/account/PostLog";
         /// <summary>
         /// Only the exact body "1" means maintenance; any other body or a failed request reports
         /// false.
@@ -35,7 +37,7 @@ namespace XOApp.Utilities
             {
                 using (var client = new HttpClient())
                 {
-                    var result = await client.GetStringAsync("https://status.example/Maintenance.txt");
+                    var result = await client.GetStringAsync(MaintenanceAddress);
                     return result == "1";
                 }
             }
@@ -64,7 +66,7 @@ namespace XOApp.Utilities
 
                 using (var client = new HttpClient())
                 {
-                    await client.PostAsJsonAsync("https://api.example/api/account/PostLog", log);
+                    await client.PostAsJsonAsync(LogAddress, log);
                 }
             }
             catch (Exception e)

@@ -1,7 +1,4 @@
 using System.Threading.Tasks;
-using CommunityToolkit.Maui.Alerts;
-using CommunityToolkit.Maui.Core;
-using CommunityToolkit.Maui.Views;
 using Contracts.Enums;
 using DataTransferObjects.HubResponses;
 using Microsoft.Maui.ApplicationModel;

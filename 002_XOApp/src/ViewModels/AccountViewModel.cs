@@ -3,13 +3,13 @@ using Contracts.Enums;
 using Contracts.Extensions;
 using DataTransferObjects;
 using DataTransferObjects.HubResponses;
-using DataTransferObjects.Requests;
 using LiveChartsCore;
 using LiveChartsCore.Drawing;
 using LiveChartsCore.SkiaSharpView;
 using LiveChartsCore.SkiaSharpView.Drawing.Geometries;
 using LiveChartsCore.SkiaSharpView.Maui;
 using LiveChartsCore.SkiaSharpView.Painting;
+using RadialGradientPaint = LiveChartsCore.SkiaSharpView.Painting.RadialGradientPaint;
 using LiveChartsCore.SkiaSharpView.VisualElements;
 using SkiaSharp;
 using XOApp.Resources.Strings;
@@ -35,6 +35,9 @@ public class AccountViewModel : BaseViewModel
             OnPropertyChanged(nameof(UserIdString));
         }
     }
+
+    public AccountViewModel() { }
+    public AccountViewModel(long userId) => SetUserId(userId);
 
     #region Charts
     public ISeries[] _winRateSeries;

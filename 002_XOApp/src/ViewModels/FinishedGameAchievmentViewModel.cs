@@ -38,7 +38,7 @@ namespace XOApp.ViewModels
 
         public FinishedGameAchievmentViewModel(string winnerOrFirstPlayerName, string loserOrSecondPlayerName, long winnerOrFirstPlayerId, long loserOrSecondPlayerId, MatchOutcome outcome, int ratingDifference, string stringResult, long permatentId, DateTimeOffset dateCreated, GameType gameType, string opponentPhotoFileName, bool isAbandoned)
         {
-            if (outcome == MatchOutcome.Tie)
+            if (outcome == MatchOutcome.Draw)
             {
                 WinnerOrFirstPlayerLabel = "⚖️ " + winnerOrFirstPlayerName;
                 LoserOrSecondPlayerLabel = "⚖️ " + loserOrSecondPlayerName;
@@ -113,9 +113,9 @@ namespace XOApp.ViewModels
             {
                 case MatchOutcome.Win:
                     return StringResources.AppResources.Win;
-                case MatchOutcome.Lost:
+                case MatchOutcome.Defeat:
                     return StringResources.AppResources.Defeated;
-                case MatchOutcome.Tie:
+                case MatchOutcome.Draw:
                     return StringResources.AppResources.Tie;
                 default:
                     return "🤷‍♂️";

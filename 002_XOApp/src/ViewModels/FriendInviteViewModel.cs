@@ -1,7 +1,6 @@
 using Contracts;
 using Contracts.Enums;
 using DataTransferObjects.HubResponses;
-using XOApp.EventHandlers;
 using StringResources = XOApp.Resources.Strings;
 using XOApp.Resources.Strings;
 

@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui;
 using DataTransferObjects.HubResponses;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.Maui.Controls;
@@ -10,7 +9,6 @@ using System.Net.Http.Json;
 using System.Threading.Tasks;
 using Contracts.Enums;
 using XOApp.Resources.Strings;
-using WebRequestResult = XOUser.Abstractions.WebRequestResult;
 using XOUser.Abstractions;
 using XOUser.Extensions;
 
@@ -55,16 +53,16 @@ public sealed class GameHistoryViewModel : BaseViewModel
     {
         switch (filter)
         {
-            case MatchOutcome.game:
+            case MatchOutcome.None:
                 Title = AppResources.Games + " " + userName;
                 break;
-            case MatchOutcome.win:
+            case MatchOutcome.Win:
                 Title = AppResources.Wins + " " + userName;
                 break;
-            case MatchOutcome.defeat:
+            case MatchOutcome.Defeat:
                 Title = AppResources.Defeats + " " + userName;
                 break;
-            case MatchOutcome.tie:
+            case MatchOutcome.Draw:
                 Title = AppResources.Ties + " " + userName;
                 break;
         }

@@ -6,7 +6,6 @@ using System.Net.Http;
 using System.Net.Http.Json;
 using Contracts.Enums;
 using XOApp.Resources.Strings;
-using WebRequestResult = XOUser.Abstractions.WebRequestResult;
 
 namespace XOApp.ViewModels;
 

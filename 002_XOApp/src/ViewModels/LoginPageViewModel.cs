@@ -17,7 +17,6 @@ using Contracts.Enums;
 using XOApp.Resources.Strings;
 using XOApp.Utilities;
 using SignUpResponse = XOUser.Responses.SignUpResponse;
-using WebRequestResult = XOUser.Abstractions.WebRequestResult;
 using XOUser.Abstractions;
 
 namespace XOApp.ViewModels;

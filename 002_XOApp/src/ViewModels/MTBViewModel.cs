@@ -3,7 +3,6 @@ using System;
 using System.Net.Http;
 using System.Net.Http.Json;
 using DataTransferObjects.HubResponses;
-using Plugin.LocalNotification;
 using Contracts.Enums;
 using XOApp.Utilities;
 using XOUser.Responses;
@@ -11,7 +10,6 @@ using Microsoft.Maui.Storage;
 using System.Text.Json;
 using Microsoft.AspNetCore.SignalR;
 using XOUser;
-using WebRequestResult = XOUser.Abstractions.WebRequestResult;
 
 namespace XOApp.ViewModels;
 

@@ -1,6 +1,5 @@
 using DataTransferObjects.HubResponses;
 using Microsoft.AspNetCore.SignalR.Client;
-using Plugin.LocalNotification;
 using System;
 using System.Net.Http;
 using System.Net.Http.Json;
@@ -72,7 +71,7 @@ public sealed class MyTableActionsViewModel : BaseViewModel
         RestrictActions();
         await HubServer.SendReaction(new ReactionDto
         {
-            Reaction = ReactionType.Thx,
+            Reaction = ReactionType.Thanks,
             ToOpponentId = _opponentId,
             GameId = _gameId
         });

@@ -5,7 +5,6 @@ using System.Net.Http.Json;
 using DataTransferObjects.HubResponses;
 using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Maui.ApplicationModel;
-using Plugin.LocalNotification;
 using Contracts.Enums;
 using XOApp.Utilities;
 
