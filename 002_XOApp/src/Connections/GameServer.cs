@@ -17,6 +17,7 @@ public class GameServer
     private string _hubAddress = HubAddress;
 
     HubConnection _hubConnection;
+    bool _released;
 
     public GameServer()
     {
@@ -25,8 +26,8 @@ public class GameServer
 
     /// <summary>
     /// async void because it is started from the constructor, which returns before the connection
-    /// exists. Until the builder below runs, _hubConnection is null, HubConnectionState reports
-    /// Disconnected, and Release does nothing.
+    /// exists. Until the builder below runs, _hubConnection is null and HubConnectionState reports
+    /// Disconnected; a Release in that time ends the wait, and no connection is built.
     /// </summary>
     async void Initialize()
     {
@@ -34,7 +35,8 @@ public class GameServer
 
         do
         {
-            // Polls the stored token once a second and waits indefinitely until one is saved.
+            // Polls the stored token once a second until one is saved or the server is released.
+            if (_released) return;
             jwt = Preferences.Get("jwt", string.Empty);
             if (string.IsNullOrWhiteSpace(jwt))
             {
@@ -73,8 +75,8 @@ public class GameServer
     {
         // Retries once a second for as long as the state is Disconnected. The loop ends as soon as
         // the state is anything else, so a second caller arriving while a start is in progress
-        // falls straight through.
-        while (_hubConnection.State == HubConnectionState.Disconnected)
+        // falls straight through. A released server is never started again.
+        while (!_released && _hubConnection.State == HubConnectionState.Disconnected)
         {
             try
             {
@@ -167,12 +169,16 @@ public class GameServer
     }
 
     /// <summary>
-    /// Stops and then disposes the connection. No other method guards against using it after this.
+    /// Stops and then disposes the connection, and keeps it down: Closed and ConnectivityChanged are
+    /// detached first, so stopping starts nothing again.
     /// </summary>
     public async Task Release()
     {
+        _released = true;
         if (_hubConnection == null) return;
 
+        Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
+        _hubConnection.Closed -= ClosedConnection;
         await _hubConnection.StopAsync();
         await _hubConnection.DisposeAsync();
     }
@@ -248,9 +254,9 @@ public class GameServer
         {
             IncomingCallToPlayRequestReceived?.Invoke(request);
         });
-        _hubConnection.On<string>("FriendRequestToPlayExpired", (requestId) =>
+        _hubConnection.On<ResponseInviteToPlayRequest>("FriendRequestToPlayExpired", (response) =>
         {
-            FriendRequestToPlayExpired?.Invoke(requestId);
+            FriendRequestToPlayExpired?.Invoke(response.RequestId);
         });
         _hubConnection.On<SnackBarInfo>("SendSnackBar", (snackbar) =>
         {

@@ -246,6 +246,7 @@ public class LoginPageViewModel : BaseViewModel
                     // Clears all preferences, not only the login string, once the account is
                     // reported deleted.
                     Preferences.Clear();
+                    await App.TryToPopModalPage();
                     return false;
                 }
             }
@@ -261,6 +262,7 @@ public class LoginPageViewModel : BaseViewModel
         {
             HelperMethods.SendLog(ex_wtf.Message, ex_wtf.StackTrace,
                 Regex.Replace(queryLoginString, "Jwt=[^&]*", "Jwt=***", RegexOptions.IgnoreCase));
+            await App.TryToPopModalPage();
             return false;
         }
     }
