@@ -1,0 +1,103 @@
+using System.Text.RegularExpressions;
+using Contracts;
+using Contracts.Enums;
+using DataTransferObjects.HubResponses;
+using Microsoft.AspNetCore.SignalR.Client;
+using XOHost;
+using XOUser.Abstractions;
+
+namespace XO.Tests;
+
+/// <summary>A stand-in server whose invitations expire after 3 seconds.</summary>
+public sealed class ShortInviteServer : IAsyncLifetime
+{
+    public ServerFixture Server = new();
+
+    public async Task InitializeAsync()
+    {
+        Server.App = GameServerStub.Server.Create(["--urls", "http://127.0.0.1:0", "--invite-seconds", "3"]);
+        await Server.App.StartAsync();
+        Server.Url = Server.App.Urls.First();
+        RequestBase.BASE_ADDRESS = Server.Url + "/api/";
+    }
+
+    public Task DisposeAsync() => Server.DisposeAsync();
+}
+
+public class FriendsTests(ShortInviteServer fixture) : IClassFixture<ShortInviteServer>
+{
+    readonly ServerFixture server = fixture.Server;
+
+    static T Sync<T>(Func<Task<T>> work) => Task.Run(work).GetAwaiter().GetResult();
+
+    /// <summary>The app asks <paramref name="friend"/> from his profile, he accepts; returns the app's user id.</summary>
+    static long MakeFriends(Host host, Player friend)
+    {
+        var id = long.Parse(Regex.Match(host.Run("tab 1"), "UserIdLabel \"#(\\d+)\"").Groups[1].Value);
+        host.Run("tap Friends");
+        host.Run("type 0 " + friend.User.Name);
+        host.Run("search 0");
+        host.Run("tap 1");
+        host.Run("tap Add as friend");
+        Assert.Contains("Request sent", host.Run("back"));
+        Sync(async () => { await friend.Hub.InvokeAsync("AddAsFriend", id); return 0; });
+        return id;
+    }
+
+    [Fact]
+    public void AcceptedFriendRequestShowsInTheList()
+    {
+        var friend = Sync(() => Player.Create(server.Url));
+        var host = Harness.SignIn(server, "fran");
+        try
+        {
+            MakeFriends(host, friend);
+            Harness.WaitFor(host, s => s.Contains($"| {friend.User.Name} | Online |") && !s.Contains("Request sent"));
+        }
+        finally { host.Stop(); }
+    }
+
+    [Fact]
+    public void InviteAcceptedByTheFriendOpensTheBoard()
+    {
+        var friend = Sync(() => Player.Create(server.Url));
+        var call = new TaskCompletionSource<IncomingCallToPlayRequest>();
+        friend.Hub.On<IncomingCallToPlayRequest>("IncomingCallToPlay", r => call.TrySetResult(r));
+        var host = Harness.SignIn(server, "finn");
+        try
+        {
+            MakeFriends(host, friend);
+            host.Run("back");
+            host.Run("tab 0");
+            host.Run("tap Play with a friend");
+            host.Run("tap 3");
+            host.Run("tap 5x5");
+            host.Run("tap Send invitation");
+            Sync(async () =>
+            {
+                var r = await call.Task.WaitAsync(TimeSpan.FromSeconds(10));
+                Assert.Equal(GameType.FiveXFive, r.Rules.GameType);
+                await friend.Hub.InvokeAsync("ResponseInviteToPlayRequest", new ResponseInviteToPlayRequest { RequestId = r.RequestId, InviteResponse = CallFriendStatus.Accepted });
+                return 0;
+            });
+            var board = Harness.WaitFor(host, s => s.StartsWith("== Table"));
+            Assert.Equal(25, Regex.Matches(board, "Button \"⬜️\"").Count);
+        }
+        finally { host.Stop(); }
+    }
+
+    [Fact]
+    public void ExpiredInviteClosesTheIncomingPopup()
+    {
+        var friend = Sync(() => Player.Create(server.Url));
+        var host = Harness.SignIn(server, "fay");
+        try
+        {
+            var id = MakeFriends(host, friend);
+            Sync(async () => { await friend.Hub.InvokeAsync("InviteFriendToPlay", GameRules.GetRulesFromUserSettings("5x5"), id); return 0; });
+            Harness.WaitFor(host, s => s.StartsWith("== ReceivedRequestToPlayPopupPage") && s.Contains("\"5x5\""));
+            Harness.WaitFor(host, s => !s.Contains("ReceivedRequestToPlayPopupPage"));
+        }
+        finally { host.Stop(); }
+    }
+}
