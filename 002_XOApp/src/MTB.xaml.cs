@@ -19,6 +19,8 @@ public partial class MTB : TabbedPage
         BindingContext = vm = new MTBViewModel();
         mp = new MainPage();
         ap = new Account();
+        EditDoneButton.BindingContext = ap._vm;
+        ap._vm.Editing = false;
         
         Children.Add(mp);
         Children.Add(ap);

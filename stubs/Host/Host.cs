@@ -47,6 +47,7 @@ public class Host
     readonly List<object> shown = [];
     readonly List<Dialog> dialogs = [];
     readonly Dictionary<Element, string> names = [];
+    readonly HashSet<Cell> appeared = [];
     TaskCompletionSource<FileResult> picker;
     string picked;
 
@@ -147,6 +148,7 @@ public class Host
         ((IWindow)Window).Destroying();
         ui.Pump(100, 1000);
         Window = null;
+        XOApp.App.NeedExtraHandleLoginState = null; // a process end clears it; a login page left here must not sign in the next host
         Console.SetOut(tee.Out);
         SynchronizationContext.SetSynchronizationContext(previousContext);
     }
@@ -307,7 +309,7 @@ public class Host
     }
 
     // Lists a visible element and its children, leaving out icons (text of private-use glyphs only) that can't be tapped;
-    // inside a list row only what can be tapped or typed in gets a line of its own.
+    // inside a list row only what can be tapped or typed in gets a line of its own; a row listed the first time has appeared.
     void Walk(Element e, List<string> row)
     {
         if (e is VisualElement { IsVisible: false } or VisualElement { Opacity: 0 } or VisualElement { Scale: 0 }) return;
@@ -317,6 +319,7 @@ public class Host
             for (int i = 0; i < list.TemplatedItems.Count; i++)
             {
                 var cell = list.TemplatedItems[i];
+                if (appeared.Add(cell)) list.SendCellAppearing(cell);
                 var texts = new List<string>();
                 var r = new Row(list, i, cell);
                 shown.Add(r);

@@ -19,7 +19,7 @@ namespace XOHost
     {
         static readonly ConstructorInfo ctor = Build();
 
-        public static FileResult Create(string path) => (FileResult)ctor.Invoke([Path.GetFullPath(path)]);
+        public static FileResult Create(string path) => path == "" ? null : (FileResult)ctor.Invoke([Path.GetFullPath(path)]);
         public static Task<Stream> Open(FileBase file) => Task.FromResult<Stream>(File.OpenRead(file.FullPath));
 
         static ConstructorInfo Build()

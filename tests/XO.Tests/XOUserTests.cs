@@ -145,7 +145,7 @@ public class XOUserTests : IClassFixture<ServerFixture>
     }
 
     /// <summary>Pairs a (X, first to move) with b on 3x3 and makes the moves in turn.</summary>
-    static async Task Play(Player a, Player b, params (byte Row, byte Col)[] moves)
+    internal static async Task Play(Player a, Player b, params (byte Row, byte Col)[] moves)
     {
         var rules = GameRules.GetRulesFromUserSettings("3x3");
         await a.Hub.InvokeAsync("SearchAGame", rules);

@@ -370,6 +370,7 @@ public class AccountViewModel : BaseViewModel
                                  info.PlayedFiveXFive,
                                  info.PlayedTenXTen,
                                  info.PlayedFifteenXFifteen);
+                IsChartsVisible = true;
                 UpdateCharts();
             }
             UserId = info.UserId;
@@ -404,8 +405,7 @@ public class AccountViewModel : BaseViewModel
     {
         IsOnline = isOnline;
         // Picks a unit by how long the player has been offline. For example, 90 minutes shows the
-        // time as HH:mm followed by "1" hours ago. Exactly one minute or exactly one hour falls
-        // through to the last branch, which shows the date and 0 days.
+        // time as HH:mm followed by "1" hours ago.
         if (!isOnline && lastSeen != null)
         {
             DateTimeOffset lastSeenLocal = lastSeen.Value.ToLocalTime();
@@ -415,10 +415,10 @@ public class AccountViewModel : BaseViewModel
             if (offlinedFor < TimeSpan.FromMinutes(1))
                 LastSeenString = $"{AppResources.LastSeen} {lastSeenLocal:HH:mm}\n" +
                     $"({(int)offlinedFor.TotalSeconds} {AppResources.SecondsAgo})";
-            else if (offlinedFor > TimeSpan.FromMinutes(1) && offlinedFor < TimeSpan.FromHours(1))
+            else if (offlinedFor >= TimeSpan.FromMinutes(1) && offlinedFor < TimeSpan.FromHours(1))
                 LastSeenString = $"{AppResources.LastSeen} {lastSeenLocal:HH:mm}\n" +
                     $"({(int)offlinedFor.TotalMinutes} {AppResources.MinutesAgo})";
-            else if (offlinedFor > TimeSpan.FromHours(1) && offlinedFor < TimeSpan.FromDays(1))
+            else if (offlinedFor >= TimeSpan.FromHours(1) && offlinedFor < TimeSpan.FromDays(1))
                 LastSeenString = $"{AppResources.LastSeen}  {lastSeenLocal:HH:mm}\n" +
                     $"({(int)offlinedFor.TotalHours} {AppResources.HoursAgo})";
             else
