@@ -9,24 +9,14 @@ using XOUser.Abstractions;
 namespace XO.Tests;
 
 /// <summary>A stand-in server whose invitations expire after 3 seconds.</summary>
-public sealed class ShortInviteServer : IAsyncLifetime
+public sealed class ShortInviteServer : ServerFixture
 {
-    public ServerFixture Server = new();
-
-    public async Task InitializeAsync()
-    {
-        Server.App = GameServerStub.Server.Create(["--urls", "http://127.0.0.1:0", "--invite-seconds", "3"]);
-        await Server.App.StartAsync();
-        Server.Url = Server.App.Urls.First();
-        RequestBase.BASE_ADDRESS = Server.Url + "/api/";
-    }
-
-    public Task DisposeAsync() => Server.DisposeAsync();
+    protected override string[] Options => ["--invite-seconds", "3"];
 }
 
 public class FriendsTests(ShortInviteServer fixture) : IClassFixture<ShortInviteServer>
 {
-    readonly ServerFixture server = fixture.Server;
+    readonly ServerFixture server = fixture;
 
     static T Sync<T>(Func<Task<T>> work) => Task.Run(work).GetAwaiter().GetResult();
 

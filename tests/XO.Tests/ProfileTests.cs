@@ -7,23 +7,14 @@ using GameServerStub;
 namespace XO.Tests;
 
 /// <summary>A stand-in server whose turns last 2 seconds.</summary>
-public sealed class ShortTurnServer : IAsyncLifetime
+public sealed class ShortTurnServer : ServerFixture
 {
-    public ServerFixture Server = new();
-
-    public async Task InitializeAsync()
-    {
-        Server.App = GameServerStub.Server.Create(["--urls", "http://127.0.0.1:0", "--turn-seconds", "2"]);
-        await Server.App.StartAsync();
-        Server.Url = Server.App.Urls.First();
-    }
-
-    public Task DisposeAsync() => Server.DisposeAsync();
+    protected override string[] Options => ["--turn-seconds", "2"];
 }
 
 public class ProfileTests(ShortTurnServer fixture) : IClassFixture<ShortTurnServer>
 {
-    readonly ServerFixture server = fixture.Server;
+    readonly ServerFixture server = fixture;
     Store Store => server.App.Services.GetRequiredService<Store>();
 
     static T Sync<T>(Func<Task<T>> work) => Task.Run(work).GetAwaiter().GetResult();

@@ -11,14 +11,15 @@ using XOUser.Responses;
 
 namespace XO.Tests;
 
-public sealed class ServerFixture : IAsyncLifetime
+public class ServerFixture : IAsyncLifetime
 {
     public WebApplication App;
     public string Url;
+    protected virtual string[] Options => [];
 
     public async Task InitializeAsync()
     {
-        App = GameServerStub.Server.Create(["--urls", "http://127.0.0.1:0"]);
+        App = GameServerStub.Server.Create(["--urls", "http://127.0.0.1:0", .. Options]);
         await App.StartAsync();
         Url = App.Urls.First();
     }
@@ -36,6 +37,7 @@ sealed class Player
     public static async Task<Player> Create(string url)
     {
         var p = new Player();
+        RequestBase.BASE_ADDRESS = url + "/api/";
         Assert.True(await p.User.SignUp("test device"));
         p.Hub = await Connect(url, p.User.JwtToken);
         p.Hub.On<List<GameInfo>>("ActiveGames", g => p.Games.Writer.TryWrite(g));
