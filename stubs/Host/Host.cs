@@ -56,17 +56,6 @@ public class Host
     public Window Window { get; private set; }
     /// <summary>Out-of-page lines printed so far ([snackbar], [open], [speak], ...).</summary>
     public List<string> Lines { get { lock (tee.Lines) return [.. tee.Lines]; } }
-    /// <summary>The page on top: the modal one, else the navigation or tab page's current one.</summary>
-    public Page Page
-    {
-        get
-        {
-            var page = Window.Navigation.ModalStack.LastOrDefault() ?? Window.Page;
-            while (page is NavigationPage or TabbedPage)
-                page = page is NavigationPage n ? n.CurrentPage : ((TabbedPage)page).CurrentPage;
-            return page;
-        }
-    }
 
     public void Start(HostOptions options)
     {

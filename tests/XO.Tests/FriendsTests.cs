@@ -18,8 +18,6 @@ public class FriendsTests(ShortInviteServer fixture) : IClassFixture<ShortInvite
 {
     readonly ServerFixture server = fixture;
 
-    static T Sync<T>(Func<Task<T>> work) => Task.Run(work).GetAwaiter().GetResult();
-
     /// <summary>The app asks <paramref name="friend"/> from his profile, he accepts; returns the app's user id.</summary>
     static long MakeFriends(Host host, Player friend)
     {
@@ -30,7 +28,7 @@ public class FriendsTests(ShortInviteServer fixture) : IClassFixture<ShortInvite
         host.Run("tap 1");
         host.Run("tap Add as friend");
         Assert.Contains("Request sent", host.Run("back"));
-        Sync(async () => { await friend.Hub.InvokeAsync("AddAsFriend", id); return 0; });
+        Sync(() => friend.Hub.InvokeAsync("AddAsFriend", id));
         return id;
     }
 
@@ -68,7 +66,6 @@ public class FriendsTests(ShortInviteServer fixture) : IClassFixture<ShortInvite
                 var r = await call.Task.WaitAsync(TimeSpan.FromSeconds(10));
                 Assert.Equal(GameType.FiveXFive, r.Rules.GameType);
                 await friend.Hub.InvokeAsync("ResponseInviteToPlayRequest", new ResponseInviteToPlayRequest { RequestId = r.RequestId, InviteResponse = CallFriendStatus.Accepted });
-                return 0;
             });
             var board = Harness.WaitFor(host, s => s.StartsWith("== Table"));
             Assert.Equal(25, Regex.Matches(board, "Button \"⬜️\"").Count);
@@ -84,7 +81,7 @@ public class FriendsTests(ShortInviteServer fixture) : IClassFixture<ShortInvite
         try
         {
             var id = MakeFriends(host, friend);
-            Sync(async () => { await friend.Hub.InvokeAsync("InviteFriendToPlay", GameRules.GetRulesFromUserSettings("5x5"), id); return 0; });
+            Sync(() => friend.Hub.InvokeAsync("InviteFriendToPlay", GameRules.GetRulesFromUserSettings("5x5"), id));
             Harness.WaitFor(host, s => s.StartsWith("== ReceivedRequestToPlayPopupPage") && s.Contains("\"5x5\""));
             Harness.WaitFor(host, s => !s.Contains("ReceivedRequestToPlayPopupPage"));
         }

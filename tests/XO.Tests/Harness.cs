@@ -14,6 +14,10 @@ static class Harness
         return host;
     }
 
+    /// <summary>Runs hub or HTTP work off the host's UI thread and waits for it.</summary>
+    public static T Sync<T>(Func<Task<T>> work) => Task.Run(work).GetAwaiter().GetResult();
+    public static void Sync(Func<Task> work) => Task.Run(work).GetAwaiter().GetResult();
+
     /// <summary>Pumps the host until the screen fits, at most <paramref name="seconds"/> seconds.</summary>
     public static string WaitFor(Host host, Func<string, bool> until, int seconds = 10)
     {

@@ -1,8 +1,6 @@
 using System.Text.RegularExpressions;
 using Contracts;
 using Microsoft.AspNetCore.SignalR.Client;
-using Microsoft.Extensions.DependencyInjection;
-using GameServerStub;
 
 namespace XO.Tests;
 
@@ -15,9 +13,6 @@ public sealed class ShortTurnServer : ServerFixture
 public class ProfileTests(ShortTurnServer fixture) : IClassFixture<ShortTurnServer>
 {
     readonly ServerFixture server = fixture;
-    Store Store => server.App.Services.GetRequiredService<Store>();
-
-    static T Sync<T>(Func<Task<T>> work) => Task.Run(work).GetAwaiter().GetResult();
 
     [Fact]
     public void OwnProfileShowsTheCountsAndChartsAfterAGame()
@@ -27,7 +22,7 @@ public class ProfileTests(ShortTurnServer fixture) : IClassFixture<ShortTurnServ
         {
             var p = Sync(() => Player.Create(server.Url));
             host.Run("tap Random opponent");
-            Sync(async () => { await p.Hub.InvokeAsync("SearchAGame", GameRules.GetRulesFromUserSettings("3x3")); return 0; });
+            Sync(() => p.Hub.InvokeAsync("SearchAGame", GameRules.GetRulesFromUserSettings("3x3")));
             Harness.WaitFor(host, s => s.StartsWith("== FinishedGameAchievementsPopup"));
             host.Run("tap Close");
             host.Run("back");
@@ -52,7 +47,7 @@ public class ProfileTests(ShortTurnServer fixture) : IClassFixture<ShortTurnServ
             host.Run($"type {Regex.Match(s, @"(\d+) Editor ""sam""").Groups[1].Value} Samuel");
             host.Run($"type {Regex.Match(s, @"(\d+) Editor ""\(\)""").Groups[1].Value} likes 5x5");
             host.Run("tap Save");
-            Harness.WaitFor(host, _ => Store.Accounts.Values.Any(a => a.Name == "Samuel" && a.Bio == "likes 5x5"));
+            Harness.WaitFor(host, _ => server.Store.Accounts.Values.Any(a => a.Name == "Samuel" && a.Bio == "likes 5x5"));
         }
         finally { host.Stop(); }
     }
@@ -66,7 +61,6 @@ public class ProfileTests(ShortTurnServer fixture) : IClassFixture<ShortTurnServ
             await a.Hub.InvokeAsync("UpdateNameAndBio", "winona", "");
             await XOUserTests.Play(b, a, (0, 0), (1, 0), (0, 1), (1, 1), (0, 2));
             for (int i = 0; i < 31; i++) await XOUserTests.Play(a, b, (0, 0), (1, 0), (0, 1), (1, 1), (0, 2));
-            return 0;
         });
         var host = Harness.SignIn(server, "vera");
         try
@@ -97,7 +91,7 @@ public class ProfileTests(ShortTurnServer fixture) : IClassFixture<ShortTurnServ
             var s = host.Run("answer 1");
             host.Run("wait 1");
             Assert.StartsWith("== MTB", s);
-            Assert.DoesNotContain(Store.Accounts.Values, a => a.Name == "dora" && a.Deleted);
+            Assert.DoesNotContain(server.Store.Accounts.Values, a => a.Name == "dora" && a.Deleted);
             var number = Regex.Match(host.Run("tap Delete"), @"number (\d+):").Groups[1].Value;
             host.Run("answer " + number);
             Harness.WaitFor(host, s => s.StartsWith("== LogInPage"));

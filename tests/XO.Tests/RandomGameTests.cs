@@ -9,12 +9,10 @@ namespace XO.Tests;
 
 public class RandomGameTests(ServerFixture server) : IClassFixture<ServerFixture>
 {
-    static T Sync<T>(Func<Task<T>> work) => Task.Run(work).GetAwaiter().GetResult();
-
     /// <summary>The app and a hub client search 3x3; the one searching first plays X. Returns the game.</summary>
     static GameInfo Pair(Host host, Player p, bool appFirst)
     {
-        var search = () => Sync(async () => { await p.Hub.InvokeAsync("SearchAGame", GameRules.GetRulesFromUserSettings("3x3")); return 0; });
+        var search = () => Sync(() => p.Hub.InvokeAsync("SearchAGame", GameRules.GetRulesFromUserSettings("3x3")));
         if (!appFirst) search();
         host.Run("tap Random opponent");
         if (appFirst) search();
@@ -26,7 +24,7 @@ public class RandomGameTests(ServerFixture server) : IClassFixture<ServerFixture
         host.Run($"tap {int.Parse(Regex.Match(host.Run("screen"), @"(\d+) Button ShowLastMoveBtn").Groups[1].Value) - 9 + row * 3 + col}");
 
     static void Move(Player p, GameInfo g, byte row, byte col) =>
-        Sync(async () => { await p.Hub.InvokeAsync("MakeMove", g.GameId, new Coordinate(row, col)); return 0; });
+        Sync(() => p.Hub.InvokeAsync("MakeMove", g.GameId, new Coordinate(row, col)));
 
     [Fact]
     public void GameToAWinShowsTheMovesTheWinLineAndThePopup()
@@ -62,7 +60,7 @@ public class RandomGameTests(ServerFixture server) : IClassFixture<ServerFixture
             var g = Pair(host, p, false);
             Tap(host, 1, 1);
             Harness.WaitFor(host, s => host.Lines.Contains("[snackbar] It's not your turn"));
-            Sync(async () => { await p.Hub.InvokeAsync("SendReaction", new ReactionDto { Reaction = ReactionType.Custom, CustomReaction = "gl hf", GameId = g.GameId, ToOpponentId = g.SecondPlayerId }); return 0; });
+            Sync(() => p.Hub.InvokeAsync("SendReaction", new ReactionDto { Reaction = ReactionType.Custom, CustomReaction = "gl hf", GameId = g.GameId, ToOpponentId = g.SecondPlayerId }));
             Harness.WaitFor(host, s => s.Contains("Label \"gl hf\"") && host.Lines.Contains("[speak] gl hf"));
         }
         finally { host.Stop(); }

@@ -6,8 +6,6 @@ namespace XO.Tests;
 
 public class ShowsTests(ServerFixture server) : IClassFixture<ServerFixture>
 {
-    static T Sync<T>(Func<Task<T>> work) => Task.Run(work).GetAwaiter().GetResult();
-
     [Fact]
     public void TopPlayersBoardFillsFromTheServerAndATapOpensThePlayer()
     {
@@ -48,7 +46,7 @@ public class ShowsTests(ServerFixture server) : IClassFixture<ServerFixture>
         try
         {
             var p = Sync(() => Player.Create(server.Url));
-            Sync(async () => { await p.Hub.InvokeAsync("AddAsFriend", XOApp.App.Client.Id); return 0; });
+            Sync(() => p.Hub.InvokeAsync("AddAsFriend", XOApp.App.Client.Id));
             Harness.WaitFor(host, _ => host.Lines.Contains("[snackbar] Friend request from " + p.User.Name));
         }
         finally { host.Stop(); }

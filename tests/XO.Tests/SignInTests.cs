@@ -1,12 +1,11 @@
 using System.Text.RegularExpressions;
 using GameServerStub;
-using Microsoft.Extensions.DependencyInjection;
 
 namespace XO.Tests;
 
 public class SignInTests(ServerFixture server) : IClassFixture<ServerFixture>
 {
-    Account Account(string name) => server.App.Services.GetRequiredService<Store>().Accounts.Values.Single(a => a.Name == name);
+    Account Account(string name) => server.Store.Accounts.Values.Single(a => a.Name == name);
 
     [Fact]
     public void AppleButtonShowsTheMainTabsOnOneConnection()

@@ -4,6 +4,7 @@ using Contracts.Enums;
 using DataTransferObjects.HubResponses;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.SignalR.Client;
+using Microsoft.Extensions.DependencyInjection;
 using XOUser;
 using XOUser.Abstractions;
 using XOUser.Extensions;
@@ -16,6 +17,7 @@ public class ServerFixture : IAsyncLifetime
     public WebApplication App;
     public string Url;
     protected virtual string[] Options => [];
+    public GameServerStub.Store Store => App.Services.GetRequiredService<GameServerStub.Store>();
 
     public async Task InitializeAsync()
     {
