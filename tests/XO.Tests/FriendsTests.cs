@@ -46,7 +46,7 @@ public class FriendsTests(ShortInviteServer fixture) : IClassFixture<ShortInvite
     }
 
     [Fact]
-    public void InviteAcceptedByTheFriendOpensTheBoard()
+    public void AcceptedInviteOpensTheGameItStarted()
     {
         var friend = Sync(() => Player.Create(server.Url));
         var call = new TaskCompletionSource<IncomingCallToPlayRequest>();
@@ -54,21 +54,36 @@ public class FriendsTests(ShortInviteServer fixture) : IClassFixture<ShortInvite
         var host = Harness.SignIn(server, "finn");
         try
         {
-            MakeFriends(host, friend);
+            var id = MakeFriends(host, friend);
             host.Run("back");
             host.Run("tab 0");
-            host.Run("tap Play with a friend");
-            host.Run("tap 3");
-            host.Run("tap 5x5");
-            host.Run("tap Send invitation");
-            Sync(async () =>
+            // The earlier games stay active; each accepted invite opens its own board, whoever invited.
+            foreach (var (board, cells, appInvites) in new[] { ("5x5", 25, true), ("3x3", 9, false), ("10x10", 100, true), ("15x15", 225, false) })
             {
-                var r = await call.Task.WaitAsync(TimeSpan.FromSeconds(10));
-                Assert.Equal(GameType.FiveXFive, r.Rules.GameType);
-                await friend.Hub.InvokeAsync("ResponseInviteToPlayRequest", new ResponseInviteToPlayRequest { RequestId = r.RequestId, InviteResponse = CallFriendStatus.Accepted });
-            });
-            var board = Harness.WaitFor(host, s => s.StartsWith("== Table"));
-            Assert.Equal(25, Regex.Matches(board, "Button \"⬜️\"").Count);
+                if (appInvites)
+                {
+                    call = new TaskCompletionSource<IncomingCallToPlayRequest>();
+                    host.Run("tap Play with a friend");
+                    host.Run("tap 3");
+                    host.Run("tap " + board);
+                    host.Run("tap Send invitation");
+                    Sync(async () =>
+                    {
+                        var r = await call.Task.WaitAsync(TimeSpan.FromSeconds(10));
+                        Assert.Equal(board, r.Rules.ToString());
+                        await friend.Hub.InvokeAsync("ResponseInviteToPlayRequest", new ResponseInviteToPlayRequest { RequestId = r.RequestId, InviteResponse = CallFriendStatus.Accepted });
+                    });
+                }
+                else
+                {
+                    Sync(() => friend.Hub.InvokeAsync("InviteFriendToPlay", GameRules.GetRulesFromUserSettings(board), id));
+                    Harness.WaitFor(host, s => s.StartsWith("== ReceivedRequestToPlayPopupPage"));
+                    host.Run("tap Accept");
+                }
+                var screen = Harness.WaitFor(host, s => s.StartsWith("== Table"));
+                Assert.Equal(cells, Regex.Matches(screen, "Button \"⬜️\"").Count);
+                host.Run("back");
+            }
         }
         finally { host.Stop(); }
     }

@@ -192,9 +192,9 @@ namespace XOApp.ViewModels
 
                 if (_status == CallFriendStatus.Accepted)
                 {
-                    // After acceptance it opens the first tracked game, or falls back to the
+                    // After acceptance it opens the newest tracked game, or falls back to the
                     // active games list when none is tracked yet.
-                    var lastGame = GameRouter.Games.Values.FirstOrDefault();
+                    var lastGame = GameRouter.Games.Values.MaxBy(g => g.DateCreated);
                     if (lastGame is not null)
                     {
                         await App.TryToPushPage(new Table(lastGame));

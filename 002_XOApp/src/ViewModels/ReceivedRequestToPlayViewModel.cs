@@ -61,10 +61,13 @@ public class ReceivedRequestToPlayViewModel : BaseViewModel
             RequestId = RequestId,
             InviteResponse = CallFriendStatus.Accepted
         });
+        // The hub can hand back this answer before its push of the started game is handled; one
+        // more round trip for the list lets that push land first.
+        await HubServer.ActiveGames();
 
-        // Takes the first active game and assumes it is the one just accepted. With none yet, it
-        // falls back to the active games page.
-        var game = GameRouter.Games.Values.FirstOrDefault();
+        // Opens the newest tracked game, the one just accepted. With none yet, it falls back to the
+        // active games page.
+        var game = GameRouter.Games.Values.MaxBy(g => g.DateCreated);
         if (game != null)
         {
             await App.TryToPushPage(new Table(game));
