@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.SignalR.Client;
 using Plugin.LocalNotification;
-using XOHost;
 
 namespace XO.Tests;
 
@@ -53,14 +52,13 @@ public class ShowsTests(ServerFixture server) : IClassFixture<ServerFixture>
     }
 
     [Fact]
-    public void DailyReminderIsScheduled12HoursAhead()
+    public void DailyReminderIsScheduled12HoursAheadOnceSignedIn()
     {
-        var host = new Host();
-        host.Start(new HostOptions { Server = server.Url, Prefs = Path.GetTempFileName() + ".json" });
+        var before = DateTime.Now;
+        var host = Harness.SignIn(server, "rita");
         try
         {
-            var before = DateTime.Now;
-            XOApp.Utilities.HelperMethods.ScheduleNotification();
+            Harness.WaitFor(host, _ => host.Lines.Any(l => l.StartsWith("[notification]")));
             var r = Assert.Single(LocalNotificationCenter.Current.Pending);
             Assert.Equal(1, r.NotificationId);
             Assert.Equal(TimeSpan.FromDays(1), r.Schedule.NotifyRepeatInterval);
