@@ -56,14 +56,18 @@ public class ReceivedRequestToPlayViewModel : BaseViewModel
     {
         // Closes the modal before answering, so a slow hub call cannot keep it on screen.
         await App.TryToPopModalPage();
+        // The hub can hand back this answer before its push of the started game is handled, so the
+        // game is chosen once the game list has changed (or after 5 seconds).
+        var listChanged = new TaskCompletionSource();
+        Action onListChanged = () => listChanged.TrySetResult();
+        GameRouter.GameListChanged += onListChanged;
         await HubServer.ResponseInviteToPlayRequest(new ResponseInviteToPlayRequest
         {
             RequestId = RequestId,
             InviteResponse = CallFriendStatus.Accepted
         });
-        // The hub can hand back this answer before its push of the started game is handled; one
-        // more round trip for the list lets that push land first.
-        await HubServer.ActiveGames();
+        await Task.WhenAny(listChanged.Task, Task.Delay(TimeSpan.FromSeconds(5)));
+        GameRouter.GameListChanged -= onListChanged;
 
         // Opens the newest tracked game, the one just accepted. With none yet, it falls back to the
         // active games page.
