@@ -53,6 +53,7 @@ public partial class App : Application
         Client = null;
         GameServer = null;
         GameRouter = null;
+        NeedExtraHandleLoginState = null;
 
         Client = new XOUser.AppUser();
         GameServer = new GameServer();
@@ -241,7 +242,7 @@ public partial class App : Application
                 ActionButtonFont = Microsoft.Maui.Font.SystemFontOfSize(20),
             };
 
-            ISnackbar snackbar = Snackbar.Make(message, actionButtonText: "ok", visualOptions: snackbarOptions, duration: TimeSpan.FromSeconds(5));
+            ISnackbar snackbar = Snackbar.Make(message, actionButtonText: buttonText, visualOptions: snackbarOptions, duration: TimeSpan.FromSeconds(5));
             await MainThread.InvokeOnMainThreadAsync(async () =>
             {
                 await snackbar.Show();

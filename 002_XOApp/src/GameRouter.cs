@@ -195,7 +195,7 @@ namespace XOApp
             }
             else
             {
-                await App.ShowSnackbar("Error", "Game not found");
+                await App.ShowSnackbar("Game not found", "Error");
             }
         }
 

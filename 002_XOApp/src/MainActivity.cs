@@ -15,7 +15,7 @@ public class MainActivity : MauiAppCompatActivity
 	{
 		base.OnCreate(savedInstanceState);
 
-		if (MainAct == null)
+		if (MainAct == null || MainAct.IsDestroyed)
 			MainAct = this;
 	}
 

@@ -117,13 +117,12 @@ public partial class PremiumSkinsPage : ContentPage
 		Button? XButton = _xButtons.FirstOrDefault(b => b.Text == playerStones.XStoneEmojiString);
 		Button? OButton = _oButtons.FirstOrDefault(b => b.Text == playerStones.OStoneEmojiString);
 
-		Button? previouslySelectedXButton = _xButtons.FirstOrDefault(b => b.IsEnabled == false);
-		Button? previouslySelectedOButton = _oButtons.FirstOrDefault(b => b.IsEnabled == false);
-
-        // The hub event may arrive off the UI thread, so button state is only changed on the main
-        // thread.
+        // The hub event may arrive off the UI thread, so button state is only read and changed on
+        // the main thread.
         await MainThread.InvokeOnMainThreadAsync(async () =>
         {
+			Button? previouslySelectedXButton = _xButtons.FirstOrDefault(b => b.IsEnabled == false);
+			Button? previouslySelectedOButton = _oButtons.FirstOrDefault(b => b.IsEnabled == false);
 
             if (previouslySelectedXButton != null)
             {

@@ -1,4 +1,5 @@
 using System.Net.Http;
+using System.Net.Http.Headers;
 
 namespace XOUser
 {
@@ -14,12 +15,11 @@ namespace XOUser
             HttpClient = new HttpClient();
         }
         /// <summary>
-        /// Adds the header without removing an earlier one, so authorizing twice leaves two
-        /// Authorization values.
+        /// Sets the header, replacing an earlier one, so authorizing again sends the new token.
         /// </summary>
         public void AuthorizeHttpClient(string jwtToken)
         {
-            HttpClient.DefaultRequestHeaders.Add("Authorization", "Bearer " + jwtToken);
+            HttpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", jwtToken);
         }
 
     }

@@ -71,6 +71,13 @@ public class XOUserTests : IClassFixture<ServerFixture>
         Assert.True(await user.SignUp("test device"));
         Assert.IsType<FriendsResponse>(await user.GetFriends(user.Id));
 
+        // Authorizing the same user again replaces the token it sends.
+        var token = user.JwtToken;
+        user.AuthorizeUser(user.Id, user.Name, user.LoginId, "unknown");
+        Assert.IsType<NotSuccessResponse>(await user.GetFriends(user.Id));
+        user.AuthorizeUser(user.Id, user.Name, user.LoginId, token);
+        Assert.IsType<FriendsResponse>(await user.GetFriends(user.Id));
+
         var stranger = new AppUser();
         stranger.AuthorizeUser(user.Id, user.Name, user.LoginId, "unknown");
         var refused = Assert.IsType<NotSuccessResponse>(await stranger.GetFriends(user.Id));

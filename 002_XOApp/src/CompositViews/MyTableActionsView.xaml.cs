@@ -22,9 +22,11 @@ public partial class MyTableActionsView : ContentView
 
 	private async void ExpandCollapse()
 	{
-        if (!_isExpanded)
+        // Flipped before the animations, so a second tap during an animation turns it back.
+        _isExpanded = !_isExpanded;
+        if (_isExpanded)
         {
-            var expandHello = HelloBtn.ScaleTo(1.0, 20);
+            var expandHello = HelloBtn.ScaleTo(1.0, 200);
             var expandHm = HmmBtn.ScaleTo(1, 200);
             var expandThx = ThxBtn.ScaleTo(1.0, 200);
             var expandMistake = MistakeBtn.ScaleTo(1.0, 200);
@@ -95,7 +97,8 @@ public partial class MyTableActionsView : ContentView
                 translateMistake);
 
                 // Hidden only after the shrink and slide-out finish, so the collapse plays out
-                // before the controls disappear.
+                // before the controls disappear, and not if a tap has expanded the panel meanwhile.
+                if (!_isExpanded)
                 CustomReactionEntry.IsVisible =
                 SendButton.IsVisible =
                 MistakeBtn.IsVisible =
@@ -105,9 +108,6 @@ public partial class MyTableActionsView : ContentView
             });
 
         }
-        // Flipped after the awaited animations, so a second tap during an animation still reads
-        // the old state and queues the same direction again.
-        _isExpanded = !_isExpanded;
     }
 	private async void CustomReactionEntry_Focused(object sender, FocusEventArgs e)
 	{

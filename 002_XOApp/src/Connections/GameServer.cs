@@ -47,9 +47,9 @@ public class GameServer
         _hubConnection = new HubConnectionBuilder()
                 .WithUrl(_hubAddress, options =>
                 {
-                    // The lambda returns the token captured above, so every connect and reconnect
-                    // sends that same value.
-                    options.AccessTokenProvider = () => Task.FromResult(jwt);
+                    // The lambda reads the stored token, so every connect and reconnect sends the
+                    // one saved last.
+                    options.AccessTokenProvider = () => Task.FromResult(Preferences.Get("jwt", string.Empty));
                 })
                 .WithAutomaticReconnect()
                 .ConfigureLogging(logging =>

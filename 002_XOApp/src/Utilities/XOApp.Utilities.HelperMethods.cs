@@ -160,17 +160,21 @@ namespace XOApp.Utilities
             }
         }
 
+        static Dictionary<string, IAudioPlayer> AudioPlayers = new();
         /// <summary>
-        /// A new player is created on every call, so IsPlaying is always false here and each call
-        /// plays its own copy.
+        /// One player is kept per file name, as for the sounds above, so a sound still playing is
+        /// stopped and played again.
         /// </summary>
         public static async void PlayAudio(string fileName)
         {
             try
             {
-                var audioManager = AudioManager.Current;
-                var audioStream = await FileSystem.OpenAppPackageFileAsync("Sounds/" + fileName);
-                var player = audioManager.CreatePlayer(audioStream);
+                if (!AudioPlayers.TryGetValue(fileName, out var player))
+                {
+                    var audioManager = AudioManager.Current;
+                    var audioStream = await FileSystem.OpenAppPackageFileAsync("Sounds/" + fileName);
+                    AudioPlayers[fileName] = player = audioManager.CreatePlayer(audioStream);
+                }
                 if (player.IsPlaying)
                 {
                     player.Stop();

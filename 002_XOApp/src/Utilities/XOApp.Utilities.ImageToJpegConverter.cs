@@ -59,7 +59,8 @@ namespace XOApp.Utilities
                         using (var surface = new SKCanvas(bitmap))
                         {
                             surface.RotateDegrees(180, bitmap.Width / 2, bitmap.Height / 2);
-                            surface.DrawBitmap(bitmap.Copy(), 0, 0);
+                            using (var copy = bitmap.Copy())
+                                surface.DrawBitmap(copy, 0, 0);
                         }
 
                         return bitmap.Encode(format, 100).ToArray();
@@ -69,7 +70,7 @@ namespace XOApp.Utilities
                     // degrees so the image lands inside the canvas.
                     if (origin == SKEncodedOrigin.RightTop)
                     {
-                        var rotated = new SKBitmap(bitmap.Height, bitmap.Width, false);
+                        using var rotated = new SKBitmap(bitmap.Height, bitmap.Width, false);
 
                         using (var surface = new SKCanvas(rotated))
                         {
@@ -85,7 +86,7 @@ namespace XOApp.Utilities
                     // of the 90 degree turn.
                     if (origin == SKEncodedOrigin.LeftBottom)
                     {
-                        var rotated = new SKBitmap(bitmap.Height, bitmap.Width, false);
+                        using var rotated = new SKBitmap(bitmap.Height, bitmap.Width, false);
 
                         using (var surface = new SKCanvas(rotated))
                         {

@@ -32,7 +32,8 @@ public class LoginPageViewModel : BaseViewModel
         //на андроиде есть проблема что первый тригер не срабатывает когда приложение бекграузнде
         if (DeviceInfo.Platform == DevicePlatform.Android)
         {
-            // Android only; the handler detaches itself after the first successful login check.
+            // Android only; the handler detaches itself after the first successful login check,
+            // and App drops it with the page when the login state is handled again.
             App.NeedExtraHandleLoginState += HandleLoginState;
         }
     }
