@@ -283,14 +283,14 @@ public partial class App : Application
 
     #endregion
 
-    public static string GetPhotoUriFromFileName(string photoUri)
+    public static string GetPhotoUriFromFileName(string fileName)
     {
-        if (string.IsNullOrWhiteSpace(photoUri)){
+        if (string.IsNullOrWhiteSpace(fileName)){
             return GetDefaultPhotoUri();
         }
 
 
-        return PhotoAddress + photoUri;
+        return PhotoAddress + fileName;
     }
 
     public static void SetUserPhotoUri(string photoUri)

@@ -92,20 +92,20 @@ namespace XOApp
         {
             for (int i = 0; i < 10; i++)
             {
-                var player = new TopPlayerView();
+                var monthPlayer = new TopPlayerView();
                 // Inserting at Children.Count - 1 keeps each new row just above the last child,
                 // the description label, so the ten rows end up between the title and the
                 // description in order.
-                MonthStack.Insert(MonthStack.Children.Count - 1, player);
-                monthPlayers.Add(player);
+                MonthStack.Insert(MonthStack.Children.Count - 1, monthPlayer);
+                monthPlayers.Add(monthPlayer);
 
-                var player2 = new TopPlayerView();
-                RatingStack.Insert(RatingStack.Children.Count - 1, player2);
-                ratingPlayers.Add(player2);
+                var ratingPlayer = new TopPlayerView();
+                RatingStack.Insert(RatingStack.Children.Count - 1, ratingPlayer);
+                ratingPlayers.Add(ratingPlayer);
 
-                var player3 = new TopPlayerView();
-                WinsStack.Insert(WinsStack.Children.Count - 1, player3);
-                winsPlayers.Add(player3);
+                var winsPlayer = new TopPlayerView();
+                WinsStack.Insert(WinsStack.Children.Count - 1, winsPlayer);
+                winsPlayers.Add(winsPlayer);
             }
         }
 

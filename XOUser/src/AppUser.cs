@@ -109,10 +109,7 @@ public class AppUser : UserBase, IUser
         AuthorizeUser(tryUserId, name, tryLoginId, jwt);
     }
 
-    /// <summary>
-    /// Generic parameter shadows the IResponse type name; it is just the request's response type.
-    /// </summary>
-    public async Task<IResponse> MakeRequest<IResponse>(IRequest<IResponse> request)
+    public async Task<TResponse> MakeRequest<TResponse>(IRequest<TResponse> request)
     {
         return await request.SendRequest(HttpClient);
     }

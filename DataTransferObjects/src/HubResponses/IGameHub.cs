@@ -15,7 +15,7 @@ public interface IGameHub
 	/// <summary>
 	/// Send random game search signal.
 	/// </summary>
-	Task SearchAGame(SearchGameHubResponse gameRules);
+	Task SearchAGame(SearchGameHubResponse response);
 
 	/// <summary>
 	/// Online stats hub response.

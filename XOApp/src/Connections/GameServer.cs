@@ -105,7 +105,7 @@ public class GameServer
     {
         OnHubClosed?.Invoke();
 
-        await Disconnect();
+        await RestartConnection();
     }
 
     Task RecconectedConnection(string? arg)
@@ -161,7 +161,7 @@ public class GameServer
         }
     }
 
-    async Task Disconnect()
+    async Task RestartConnection()
     {
         await _hubConnection.StopAsync();
 

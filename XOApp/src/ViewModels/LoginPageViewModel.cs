@@ -188,7 +188,7 @@ public class LoginPageViewModel : BaseViewModel
         {
             result.Properties.TryGetValue("UserId", out var userIdStr);
             result.Properties.TryGetValue("Name", out var name);
-            result.Properties.TryGetValue("LoginId", out var deviceId);
+            result.Properties.TryGetValue("LoginId", out var loginId);
             result.Properties.TryGetValue("Jwt", out var jwt);
             result.Properties.TryGetValue("IsDeleted", out var isDeleted);
             // An unparsable or missing IsDeleted flag is treated as not deleted.
@@ -201,7 +201,7 @@ public class LoginPageViewModel : BaseViewModel
                 }
             }
 
-            Client.AuthorizeUser(userIdStr, name, deviceId, jwt);
+            Client.AuthorizeUser(userIdStr, name, loginId, jwt);
 
             // Gives the hub connection two seconds to start before the caller reports login.
             await Task.Delay(TimeSpan.FromSeconds(2)); //connection initialization time
@@ -236,7 +236,7 @@ public class LoginPageViewModel : BaseViewModel
 
             string userIdStr = queryString.Get("UserId");
             string name = queryString.Get("Name");
-            string deviceId = queryString.Get("LoginId");
+            string loginId = queryString.Get("LoginId");
             string jwt = queryString.Get("Jwt");
             var isDeletedStr = queryString.Get("IsDeleted");
             if (bool.TryParse(isDeletedStr, out var isDeleted))
@@ -252,7 +252,7 @@ public class LoginPageViewModel : BaseViewModel
                 }
             }
 
-            Client.AuthorizeUser(userIdStr, name, deviceId, jwt);
+            Client.AuthorizeUser(userIdStr, name, loginId, jwt);
 
             await Task.Delay(TimeSpan.FromSeconds(2)); //connection initialization time
             await App.TryToPopModalPage();

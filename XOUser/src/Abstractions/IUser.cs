@@ -7,6 +7,6 @@ namespace XOUser.Abstractions
     /// </summary>
     public interface IUser
     {
-        Task<IResponse> MakeRequest<IResponse>(IRequest<IResponse> request);
+        Task<TResponse> MakeRequest<TResponse>(IRequest<TResponse> request);
     }
 }
