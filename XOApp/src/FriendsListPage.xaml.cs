@@ -45,8 +45,7 @@ public partial class FriendsListPage : ContentPage
             }
             else
             {
-                var isRequest = vm.IsRequest;
-                if (isRequest)
+                if (vm.IsRequest)
                 {
                     await App.ShowAlert(AppResources.PlayWithFriend, AppResources.NeedToBeFriends);
                 }

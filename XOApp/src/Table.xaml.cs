@@ -460,8 +460,7 @@ public partial class Table : ContentPage
     {
         // OnOf toggles the pan container and returns its new state; the icon shows locked when
         // panning is off.
-        bool make_lock = !PanContainer.OnOf();
-        _vm.SwitchLockIcon(make_lock);
+        _vm.SwitchLockIcon(!PanContainer.OnOf());
     }
 
     private void SoundSwitchButton_Clicked(object sender, EventArgs e)
@@ -481,10 +480,9 @@ public partial class Table : ContentPage
             var lastMove = _vm.GameInfo.Moves.LastOrDefault();
             if (lastMove != null)
             {
-                var move = lastMove;
                 await MainThread.InvokeOnMainThreadAsync(async () =>
                 {
-                    var child = _board[move.Coordinate.Row, move.Coordinate.Col];
+                    var child = _board[lastMove.Coordinate.Row, lastMove.Coordinate.Col];
                     await child.RotateYTo(360, 350);
                     await child.RotateYTo(0, 350);
                 });

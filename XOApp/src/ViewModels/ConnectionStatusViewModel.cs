@@ -80,23 +80,19 @@ namespace XOApp.ViewModels
             switch (status)
             {
                 case HubConnectionState.Connected:
-                    Style connectedStyle = Application.Current.Resources.MergedDictionaries.First(d => d.Source.OriginalString.Contains("Styles.xaml"))["SuccessBoxView"] as Style;
-                    ConnectionStatusStyle = connectedStyle;
+                    ConnectionStatusStyle = Application.Current.Resources.MergedDictionaries.First(d => d.Source.OriginalString.Contains("Styles.xaml"))["SuccessBoxView"] as Style;
                     ConnectionStatusString = AppResources.Connected;
                     break;
                 case HubConnectionState.Disconnected:
-                    Style disconnectedStyle = Application.Current.Resources.MergedDictionaries.First(d => d.Source.OriginalString.Contains("Styles.xaml"))["ErrorBoxView"] as Style;
-                    ConnectionStatusStyle = disconnectedStyle;
+                    ConnectionStatusStyle = Application.Current.Resources.MergedDictionaries.First(d => d.Source.OriginalString.Contains("Styles.xaml"))["ErrorBoxView"] as Style;
                     ConnectionStatusString = AppResources.Disconnected;
                     break;
                 case HubConnectionState.Connecting:
-                    Style connectingStyle = Application.Current.Resources.MergedDictionaries.First(d => d.Source.OriginalString.Contains("Styles.xaml"))["WarningBoxView"] as Style;
-                    ConnectionStatusStyle = connectingStyle;
+                    ConnectionStatusStyle = Application.Current.Resources.MergedDictionaries.First(d => d.Source.OriginalString.Contains("Styles.xaml"))["WarningBoxView"] as Style;
                     ConnectionStatusString = AppResources.Connecting;
                     break;
                 case HubConnectionState.Reconnecting:
-                    Style reconnectingStyle = Application.Current.Resources.MergedDictionaries.First(d => d.Source.OriginalString.Contains("Styles.xaml"))["WarningBoxView"] as Style;
-                    ConnectionStatusStyle = reconnectingStyle;
+                    ConnectionStatusStyle = Application.Current.Resources.MergedDictionaries.First(d => d.Source.OriginalString.Contains("Styles.xaml"))["WarningBoxView"] as Style;
                     ConnectionStatusString = AppResources.Reconnecting;
                     break;
                 default:

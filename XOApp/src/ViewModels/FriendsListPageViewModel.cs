@@ -115,8 +115,7 @@ namespace XOApp.ViewModels
                 }
                 // Case-insensitive substring match on the name, over loaded friends only.
                 var list = MainVms.Where(vm => vm.Name.ToLower().Contains(query.ToLower())).ToList();
-                ObservableCollection<FriendViewModel> newVms = new(list);
-                Vms = newVms;
+                Vms = new ObservableCollection<FriendViewModel>(list);
             }
             catch
             {
