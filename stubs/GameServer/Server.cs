@@ -52,12 +52,12 @@ public static class Server
 
         app.MapGet("/Maintenance.txt", () => maintenance ? "1" : "0");
         app.MapPost("/api/account/SignUp", (SignUpRequestDto d) => s.Get(() => s.SignIn(s.NewAccount(null), "sign-up, " + d.DeviceName)));
-        app.MapPost("/api/account/SignInWithApple", (AppleSignInDto d) => s.Get(() => s.SignIn(s.Find("apple:" + d.UserId, d.Name), "Apple")));
+        app.MapPost("/api/account/SignInWithApple", (AppleSignInDto d) => s.Get(() => s.SignIn(s.FindOrCreate("apple:" + d.UserId, d.Name), "Apple")));
         foreach (var how in new[] { "Apple", "Google" })
             app.MapMethods($"/api/account/{how}SignIn", ["GET", "POST"], async (HttpContext c) =>
             {
                 string code = c.Request.HasFormContentType ? (await c.Request.ReadFormAsync())["code"] : c.Request.Query["code"];
-                var d = s.Get(() => s.SignIn(s.Find(code, code), how));
+                var d = s.Get(() => s.SignIn(s.FindOrCreate(code, code), how));
                 return Results.Redirect($"xochatbot://#UserId={d.UserId}&Name={Uri.EscapeDataString(d.Name)}&LoginId={d.LoginId}&Jwt={d.Jwt}&IsDeleted={d.IsDeletedAccount}");
             });
         app.MapGet("/api/account/GetFriends", (long userId, HttpContext c) => s.Get(() => s.Friends(s.Me(c), userId)));
@@ -151,7 +151,7 @@ public class Store(IHubContext<GameHub> hub, int turnSeconds, int inviteSeconds)
         return Accounts[a.Id] = a;
     }
 
-    public Account Find(string login, string name) => logins.TryGetValue(login, out var a) ? a : logins[login] = NewAccount(name);
+    public Account FindOrCreate(string login, string name) => logins.TryGetValue(login, out var a) ? a : logins[login] = NewAccount(name);
 
     public UserLoginInfoDto SignIn(Account a, string how)
     {
@@ -376,7 +376,8 @@ public class Store(IHubContext<GameHub> hub, int turnSeconds, int inviteSeconds)
             UserId = a.Id, Name = a.Name, PhotoUri = a.Photo, Bio = a.Bio,
             FriendsCount = a.Friends.Count, FriendsOnlineCount = a.Friends.Count(f => Accounts[f].Connections > 0),
             WinsCount = a.Wins, DefeatsCount = a.Defeats, DrawnsCount = a.Draws, WinsWithX = a.WinsX, WinsWithO = a.WinsO,
-            PlayedThreeXThree = a.Played[0], PlayedFiveXFive = a.Played[1], PlayedTenXTen = a.Played[2], PlayedFifteenXFifteen = a.Played[3],
+            PlayedThreeXThree = a.Played[(int)GameType.ThreeXThree], PlayedFiveXFive = a.Played[(int)GameType.FiveXFive],
+            PlayedTenXTen = a.Played[(int)GameType.TenXTen], PlayedFifteenXFifteen = a.Played[(int)GameType.FifteenXFifteen],
             WinRate = total == 0 ? "0%" : $"{a.Wins * 100 / total}%", TotalGamesPlayed = total,
             FriendsStatus = Status(me, a), Rating = a.Rating, IsOnline = a.Connections > 0, LastSeen = a.LastSeen
         });
