@@ -110,8 +110,8 @@ public partial class Account : ContentPage
         }
         finally
         {
-            // Runs on success, failure and early return alike, so the spinner always shows for at
-            // least two seconds and then clears.
+            // Runs on success, failure and early return alike: waits two seconds, clicks and clears
+            // the spinner, which shows only once a photo is opened.
             await Task.Delay(TimeSpan.FromSeconds(2));
             HapticFeedback.Perform(HapticFeedbackType.Click); 
 

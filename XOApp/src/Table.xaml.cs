@@ -45,8 +45,8 @@ public partial class Table : ContentPage
         BindingContext = _vm = new(gameInfo);
         _board = new Button[gameInfo.Rows, gameInfo.Cols];
         _moves = new();
-        // Sets the lock icon from the pan container's state as soon as the page exists, before the
-        // first tap on the lock button.
+        // Turns panning on as soon as the page exists, so the board starts unlocked and shows the
+        // unlocked icon before the first tap on the lock button.
         SwitchLockState();
         Init();
     }

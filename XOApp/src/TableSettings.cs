@@ -37,7 +37,7 @@ public static class TableSettings
 
     internal static string GetStone(MoveInfo move, string xStone, string oStone)
     {
-        // Any stone other than X or O, such as an empty cell, shows an empty string.
+        // Any stone other than X or O shows an empty string.
         return move.Stone switch
         {
             Stone.X => xStone,

@@ -26,8 +26,9 @@ namespace XOApp.Utilities
     public static class Extensions
     {
         /// <summary>
-        /// Friend events append the extra text to the translated message; other types return the
-        /// extra text, or an empty string when it is blank.
+        /// Friend events append the extra text to the translated message, and CallExpired and
+        /// AccountRestricted give their own; any other type returns the extra text, or an empty string
+        /// when it is blank.
         /// </summary>
         public static string ToSnackBarString(this SnackBarInfo info)
         {
